@@ -108,6 +108,7 @@ namespace ConnectEMS
         public Form1()
         {
             InitializeComponent();
+            textURL.Text = Environment.GetEnvironmentVariable("EMS_URL") ?? textURL.Text;
 
             //サポートされていない古いバージョンのライセンス取扱ユーティリティ（lmtnetpie.exeなど）が導入されているかチェック
             STARTUPINFO si = new STARTUPINFO();

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Gemalto.PSC.Utils;
 using Microsoft.Win32;
-using SentinelUtil;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -44,6 +43,7 @@ namespace Gemalto.PscDemo.EntitlementCreation
         public Form1()
         {
             InitializeComponent();
+            textURL.Text = Environment.GetEnvironmentVariable("EMS_URL") ?? textURL.Text;
         }
 
         /// <summary>
