@@ -23,6 +23,7 @@ static class Harness
     public static readonly string Root = FindRoot();
     public static readonly string Work = Path.Combine(Path.GetTempPath(), "security-tests-" + Guid.NewGuid().ToString("N"));
     public static readonly string StartupPath = Application.StartupPath;
+    public static readonly string LicenceServerIni = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Mutoh", "Spirit", "CONTACT_SERVER.INI");
     static readonly int port = FreePort();
     static readonly List<string> emsLines = new List<string>();
     static readonly Process ems;
@@ -33,20 +34,23 @@ static class Harness
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Work, "registry"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Work, "data"));
         Environment.CurrentDirectory = StartupPath;
-        ems = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Root, "stubs/EmsServer/bin/Debug/net48/EmsServer.exe") + "\" " + port)
+        // The stand-in ends when this process does and its stdin closes.
+        string server = Path.Combine(Root, "stubs/EmsServer/bin/Debug/net48/EmsServer.exe");
+        ems = Process.Start(new ProcessStartInfo("sh", "-c 'mono \"$0\" " + port + " & read _; kill $!' '" + server + "'")
         {
             UseShellExecute = false,
             RedirectStandardOutput = true,
+            RedirectStandardInput = true,
         });
         ems.OutputDataReceived += (s, e) => { lock (emsLines) { if (e.Data != null) emsLines.Add(e.Data); } };
         ems.BeginOutputReadLine();
-        AppDomain.CurrentDomain.ProcessExit += (s, e) => ems.Kill();
     }
 
     /// <summary>Blank registry, licence files and logs, and a clear stand-in log, for each test.</summary>
     public static void Fresh()
     {
         Assert.True(WaitFor(() => EmsSaw("listening")), "the EMS stand-in did not start");
+        File.Delete(LicenceServerIni);
         foreach (string dir in new[] { "registry/LocalMachine/software", "data", "versions" })
         {
             if (Directory.Exists(Path.Combine(Work, dir))) Directory.Delete(Path.Combine(Work, dir), true);
@@ -83,7 +87,7 @@ static class Harness
         return execPath;
     }
 
-    /// <summary>Runs the action, closing each message box it shows; returns their texts.</summary>
+    /// <summary>Runs the action, answering OK to each message box it shows; returns their texts.</summary>
     public static List<string> Dialogs(Action action)
     {
         var texts = new List<string>();
@@ -93,7 +97,7 @@ static class Harness
             foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
             {
                 texts.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
-                box.Close();
+                box.DialogResult = DialogResult.OK;
             }
         };
         timer.Start();
