@@ -1,6 +1,4 @@
-using System;
 using SentinelRMSCore;
-using SentinelRMSCore.Structs;
 
 /* the other half of MachineLockCode: reads this machine's ID through the RMS SDK and turns it into a lock code */
 

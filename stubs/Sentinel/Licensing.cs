@@ -1,15 +1,12 @@
 // Stand-in for the Sentinel licensing API (com.sntl.licensing), which can't be had here.
 // install is the licence store taking a permission ticket: there is none here, so it always refuses.
 using System;
-using System.Collections.Generic;
 
 namespace com.sntl.licensing
 {
     public class Attribute
     {
-        readonly Dictionary<string, string> values = new Dictionary<string, string>();
-
-        public void set(string name, string value) { values[name] = value; }
+        public void set(string name, string value) { }
     }
 
     public class ApplicationContext

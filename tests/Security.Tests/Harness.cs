@@ -49,7 +49,7 @@ static class Harness
     /// <summary>Blank registry, licence files and logs, and a clear stand-in log, for each test.</summary>
     public static void Fresh()
     {
-        Assert.True(WaitFor(() => EmsSaw("listening")), "the EMS stand-in did not start");
+        Assert.True(EmsSaw("listening"), "the EMS stand-in did not start");
         File.Delete(LicenceServerIni);
         foreach (string dir in new[] { "registry/LocalMachine/software", "data", "versions" })
         {
@@ -129,9 +129,10 @@ static class Harness
         return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
     }
 
+    /// <summary>Whether the stand-in printed the fragment, waiting for its output to arrive.</summary>
     public static bool EmsSaw(string fragment)
     {
-        lock (emsLines) { return emsLines.Any(l => l.Contains(fragment)); }
+        return WaitFor(() => { lock (emsLines) { return emsLines.Any(l => l.Contains(fragment)); } });
     }
 
     public static string EmsLog()
