@@ -133,25 +133,33 @@ namespace ConnectEMS
             {
                 //失敗
                 Console.WriteLine("子プロセスの作成に失敗しました。エラーコード: " + Marshal.GetLastWin32Error());
-                return;
             }
-            //子プロセスの終了を待つ
-            Process childProcess = Process.GetProcessById((int)pi.dwProcessId);
-            childProcess.WaitForExit();
-
-            // 子プロセスの終了コードを取得
-            uint exitCode;
-            bool bRes = GetExitCodeProcess(pi.hProcess, out exitCode);
-            if (bRes && exitCode == 1)
+            else
             {
-                //一つでもサポートされていない古いバージョンのライセンス取扱ユーティリティが導入されていた場合は処理を実施しない
-                MessageBox.Show("サポートされていないバージョンがインストールされているため\nスタンドアロンライセンス管理ツールを実行できません。\n非サポートバージョンのM-Drafをアンインストールしてから\nスタンドアロンライセンス管理ツールを実行してください。", "スタンドアロンライセンス管理ツール", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                System.Environment.Exit(0);
-            }
+                //子プロセスの終了を待つ（既に終了していれば待たない）
+                try
+                {
+                    Process childProcess = Process.GetProcessById((int)pi.dwProcessId);
+                    childProcess.WaitForExit();
+                }
+                catch (ArgumentException)
+                {
+                }
 
-            // ハンドルをクローズ
-            CloseHandle(pi.hProcess);
-            CloseHandle(pi.hThread);
+                // 子プロセスの終了コードを取得
+                uint exitCode;
+                bool bRes = GetExitCodeProcess(pi.hProcess, out exitCode);
+                if (bRes && exitCode == 1)
+                {
+                    //一つでもサポートされていない古いバージョンのライセンス取扱ユーティリティが導入されていた場合は処理を実施しない
+                    MessageBox.Show("サポートされていないバージョンがインストールされているため\nスタンドアロンライセンス管理ツールを実行できません。\n非サポートバージョンのM-Drafをアンインストールしてから\nスタンドアロンライセンス管理ツールを実行してください。", "スタンドアロンライセンス管理ツール", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    System.Environment.Exit(0);
+                }
+
+                // ハンドルをクローズ
+                CloseHandle(pi.hProcess);
+                CloseHandle(pi.hThread);
+            }
 
             //CONTACT_SERVER.INIファイルが存在していた場合は、削除を促すメッセージ出力
             String licenseserverfile = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\Mutoh\Spirit\CONTACT_SERVER.INI";
@@ -454,7 +462,7 @@ namespace ConnectEMS
         private void Form1_Load(object sender, EventArgs e)
         {
             //Spirit起動チェック
-            existSpirit();
+            if (existSpirit()) return;
 
             //サーバーステイタスチェック
             int ret = CheckStatus();
@@ -549,7 +557,7 @@ namespace ConnectEMS
         private void btnRegist_Click(object sender, EventArgs e)
         {
             //Spirit起動チェック
-            existSpirit();
+            if (existSpirit()) return;
 
             //Local
             string user;
@@ -633,6 +641,8 @@ namespace ConnectEMS
             catch (Exception ex)
             {
                 Console.WriteLine("{0} ", ex.Message);
+                MessageBox.Show("登録IDの作成に失敗しました。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
             }
 
 
@@ -687,7 +697,7 @@ namespace ConnectEMS
                 }
             });
 
-            int numOfLicense = 1;
+            int numOfLicense = 0;
             String activationAid = "";
             System.Text.Encoding enc;
             String[] licensestring;
@@ -699,6 +709,7 @@ namespace ConnectEMS
                 foreach (var activation in jsonResponse4.activations.activation)
                 {
                     activationAid = (String)activation.aId;
+                    numOfLicense = 0;
                     foreach (var licenseKey in activation.licenseKeys.licenseKey)
                     {
                         //認証コード情報
@@ -801,7 +812,7 @@ namespace ConnectEMS
         private void btnDelete_Click(object sender, EventArgs e)
         {
             //Spirit起動チェック
-            existSpirit();
+            if (existSpirit()) return;
 
             //MDrafSprの実行中は処理を実施しない
             if (Process.GetProcessesByName("MDrafSpr64").Length != 0 || Process.GetProcessesByName("MDrafSpr").Length != 0)
@@ -877,6 +888,10 @@ namespace ConnectEMS
                 foreach (var permissionTicket in jsonResponse6.revocation.permissionTickets)
                 {
                     permissionTkt = (String)(permissionTicket.Value);
+                }
+                if (permissionTkt == "")
+                {
+                    throw new Exception("permissionTickets is empty");
                 }
             }
             catch (Exception ex)
@@ -1071,15 +1086,16 @@ namespace ConnectEMS
             Close();
         }
 
-        private void existSpirit()
+        private bool existSpirit()
         {
             IntPtr spiritsample = FindWindow("MDSpt04MainClass", null);
             if (spiritsample != IntPtr.Zero)
             {
                 MessageBox.Show("M-Draf Spirit が起動しているため、ライセンス操作を中止しました。\nM-Draf Spirit を終了し、再度ライセンス操作を行って下さい。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 System.Windows.Forms.Application.Exit();
-                return;
+                return true;
             }
+            return false;
         }
 
         [DllImport("user32.dll", EntryPoint = "FindWindow", SetLastError = true, CharSet = CharSet.Auto)]

@@ -1,6 +1,9 @@
 /* Stand-in for the Win32 calls ConnectEMS makes (kernel32 CreateProcess, GetExitCodeProcess,
    CloseHandle; user32 FindWindow), which Mono lacks. ConnectEMS's App.config maps both DLLs here. */
 #include <stdint.h>
+#include <string.h>
+#include <X11/Xlib.h>
+#include <X11/Xutil.h>
 #include <sys/types.h>
 #include <sys/wait.h>
 #include <unistd.h>
@@ -48,8 +51,37 @@ int CloseHandle(void *handle)
     return 1;
 }
 
-/* There is no Windows desktop here, so no window is ever found. */
+/* The window of the X display, searched from the given one down, whose WM_CLASS class is className. */
+static Window FindClass(Display *display, Window window, const char *className)
+{
+    XClassHint hint;
+    Window root, parent, *children, found = 0;
+    unsigned int count, i;
+    if (XGetClassHint(display, window, &hint)) {
+        found = hint.res_class != NULL && strcmp(hint.res_class, className) == 0 ? window : 0;
+        XFree(hint.res_name);
+        XFree(hint.res_class);
+        if (found)
+            return found;
+    }
+    if (!XQueryTree(display, window, &root, &parent, &children, &count))
+        return 0;
+    for (i = 0; i < count && !found; i++)
+        found = FindClass(display, children[i], className);
+    if (children)
+        XFree(children);
+    return found;
+}
+
+/* A window class here is an X window's WM_CLASS class; the handle is the X window's id. ConnectEMS
+   names no window, so windowName is not compared. */
 void *FindWindow(const char *className, const char *windowName)
 {
-    return 0;
+    Display *display = XOpenDisplay(NULL);
+    Window found = 0;
+    if (display == NULL)
+        return 0;
+    found = FindClass(display, DefaultRootWindow(display), className);
+    XCloseDisplay(display);
+    return (void *)found;
 }

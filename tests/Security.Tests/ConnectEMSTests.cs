@@ -89,7 +89,7 @@ public class ConnectEMSTests
     }
 
     [Fact]
-    public void Regist_RefusedByEms_LogsAndWritesNoLicence()
+    public void Regist_RefusedByEms_StopsBeforeActivatingAndWritesNoLicence()
     {
         using (var form = Harness.NewConnectEMS())
         {
@@ -98,9 +98,8 @@ public class ConnectEMSTests
             var dialogs = Harness.Dialogs(() => Harness.Click(form, "btnRegist_Click"));
 
             Assert.Equal(new[] { "登録IDの作成に失敗しました。" }, dialogs);
-            Assert.True(Harness.EmsSaw("POST /ems/api/v5/activations/bulkActivate"));
-            Assert.True(Harness.EmsSaw("\"value\":\"" + new MachineLockCode().getLockCode() + "\""), Harness.EmsLog());
-            Assert.Contains("EID：" + EID, File.ReadAllText(Assert.Single(Harness.ErrorLogs())));
+            Assert.True(Harness.EmsSaw("GET /ems/api/v5/entitlements/eId=" + EID));
+            Assert.False(Harness.EmsSaw("bulkActivate"));
             Assert.False(File.Exists(Path.Combine(Harness.StartupPath, "lservrc")));
             Assert.False(File.Exists(Path.Combine(Harness.StartupPath, "licenseReg")));
         }
@@ -113,6 +112,26 @@ public class ConnectEMSTests
         {
             Harness.WhileRunning("MDrafSpr64", () =>
                 Assert.Equal(new[] { "M-Draf Spirit が起動中のため、ライセンス解除ができません。" }, Harness.Dialogs(() => Harness.Click(form, "btnDelete_Click"))));
+            Assert.False(Harness.EmsSaw("activations"));
+        }
+    }
+
+    [Fact]
+    public void RegistAndRevoke_WhileTheCadWindowIsOpen_StopAtTheWarning()
+    {
+        using (var form = Harness.NewConnectEMS())
+        {
+            Harness.Dialogs(() => Harness.Get<TextBox>(form, "textEID").Text = EID);
+
+            Harness.WhileWindowOpen("MDSpt04MainClass", () =>
+            {
+                foreach (string handler in new[] { "btnRegist_Click", "btnDelete_Click" })
+                {
+                    Assert.Equal(new[] { "M-Draf Spirit が起動しているため、ライセンス操作を中止しました。\nM-Draf Spirit を終了し、再度ライセンス操作を行って下さい。" }, Harness.Dialogs(() => Harness.Click(form, handler)));
+                    // Takes the quit that the tool's Application.Exit posts, so it ends no later message box.
+                    Application.DoEvents();
+                }
+            });
             Assert.False(Harness.EmsSaw("activations"));
         }
     }

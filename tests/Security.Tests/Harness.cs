@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -135,11 +136,6 @@ static class Harness
         return WaitFor(() => { lock (emsLines) { return emsLines.Any(l => l.Contains(fragment)); } });
     }
 
-    public static string EmsLog()
-    {
-        lock (emsLines) { return string.Join("\n", emsLines); }
-    }
-
     public static bool WaitFor(Func<bool> condition)
     {
         for (int i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
@@ -164,6 +160,25 @@ static class Harness
             finally { p.Kill(); p.WaitForExit(); }
         }
     }
+
+    /// <summary>Keeps an X window of the given WM_CLASS class open for the action's length.</summary>
+    public static void WhileWindowOpen(string className, Action action)
+    {
+        IntPtr display = XOpenDisplay(null);
+        var hint = new XClassHint { res_name = className, res_class = className };
+        XSetClassHint(display, XCreateSimpleWindow(display, XDefaultRootWindow(display), 0, 0, 10, 10, 0, UIntPtr.Zero, UIntPtr.Zero), ref hint);
+        XSync(display, false);
+        try { action(); }
+        finally { XCloseDisplay(display); }
+    }
+
+    struct XClassHint { public string res_name, res_class; }
+    [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(string name);
+    [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+    [DllImport("libX11.so.6")] static extern IntPtr XCreateSimpleWindow(IntPtr display, IntPtr parent, int x, int y, uint width, uint height, uint borderWidth, UIntPtr border, UIntPtr background);
+    [DllImport("libX11.so.6")] static extern int XSetClassHint(IntPtr display, IntPtr window, ref XClassHint hint);
+    [DllImport("libX11.so.6")] static extern int XSync(IntPtr display, bool discard);
+    [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
 
     static string FindRoot()
     {

@@ -394,13 +394,15 @@ namespace Gemalto.PscDemo.EntitlementCreation
         }
 
         /// <summary>
-        /// Returns true only when the entitlement's first LICENSE_TYPE attribute is "0". A failed
-        /// login, a failed fetch or a missing attribute all give false. As side effects it replaces
-        /// sessionId and the customer ID box. On a connection exception it shows an error and
-        /// closes the form.
+        /// Returns true when the entitlement's first LICENSE_TYPE attribute is "0". A failed login, a
+        /// failed fetch or a missing attribute all give false. As side effects it replaces sessionId
+        /// and the customer ID box. On a connection exception it shows an error, closes the form and
+        /// gives true, as it does without a call once the form is closed, so the scan fills no box
+        /// and connects no more.
         /// </summary>
         private bool CheckNetworkLicense(string eid)
         {
+            if (IsDisposed) { return true; }
             string CusId = textCustomerID.Text;
             string getloc = "";
 
@@ -422,7 +424,7 @@ namespace Gemalto.PscDemo.EntitlementCreation
             {
                 MessageBox.Show("EMSサーバーに接続できません。ネットワーク環境をご確認ください。" + "\n" + "本プログラムを終了します。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 Close();
-                return false;
+                return true;
             }
 
             string str2 = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
