@@ -261,7 +261,6 @@ namespace ConnectEMS
         }
         private bool getEIDfromlisenceReg(ref string eid, ref string aid, ref string location, RegistryKey regkey)
         {
-            Encoding enc = System.Text.Encoding.GetEncoding("Shift_JIS");
             string path = (string)regkey.GetValue("ExecPath") + "\\" + @"licenseREG";
 
             if (!File.Exists(path))
@@ -421,10 +420,10 @@ namespace ConnectEMS
             {
 
                 //Entitlement情報を取得する
-                dynamic jsonResponse2 = JObject.Parse(client.Execute(request).Content);
+                dynamic jsonResponse = JObject.Parse(client.Execute(request).Content);
 
                 //Entitlement情報の中からITEMを抽出
-                foreach (var productKey in jsonResponse2.entitlement.productKeys.productKey)
+                foreach (var productKey in jsonResponse.entitlement.productKeys.productKey)
                 {
                     foreach (var productFeature in productKey.item.itemProduct.itemProductFeatures.itemProductFeature)
                     {
@@ -465,7 +464,7 @@ namespace ConnectEMS
             if (existSpirit()) return;
 
             //サーバーステイタスチェック
-            int ret = CheckStatus();
+            CheckStatus();
 
             this.chkVersionLicense();
    
@@ -584,11 +583,11 @@ namespace ConnectEMS
             {
 
                 //Entitlement情報を取得する
-                dynamic jsonResponse2 = JObject.Parse(client.Execute(request).Content);
+                dynamic jsonResponse = JObject.Parse(client.Execute(request).Content);
 
                 //Entitlement情報の中からITEMを抽出
                 bool isConcurrent = false;
-                foreach (var productKey in jsonResponse2.entitlement.productKeys.productKey)
+                foreach (var productKey in jsonResponse.entitlement.productKeys.productKey)
                 {
                     aid = (String)productKey.pkId;
                     productKeyId = (String)productKey.id;
@@ -626,7 +625,7 @@ namespace ConnectEMS
                 }
 
                 //ロック条件を取得する
-                foreach (var productKey in jsonResponse2.entitlement.productKeys.productKey)
+                foreach (var productKey in jsonResponse.entitlement.productKeys.productKey)
                 {
                     foreach (var activationAttribute in productKey.activationAttributes.activationAttribute)
                     {
@@ -704,9 +703,9 @@ namespace ConnectEMS
             try
             {
                 //アクティベーション情報を取得する
-                dynamic jsonResponse4 = JObject.Parse(client.Execute(request).Content);
+                dynamic jsonResponse = JObject.Parse(client.Execute(request).Content);
 
-                foreach (var activation in jsonResponse4.activations.activation)
+                foreach (var activation in jsonResponse.activations.activation)
                 {
                     activationAid = (String)activation.aId;
                     numOfLicense = 0;
@@ -790,7 +789,7 @@ namespace ConnectEMS
 
         private void unregistOneVersionLicense(String version)
         {
-            String encryptedString;
+            String exeFolderPath;
             String infosubKey = @"Software\Sybelix\Spirit\" + version + @"\General";
             RegistryKey regkeys = Registry.LocalMachine.OpenSubKey(infosubKey, true);
             if (regkeys != null)
@@ -800,12 +799,12 @@ namespace ConnectEMS
                 regkeys.SetValue("AID", "", RegistryValueKind.String);
                 regkeys.SetValue("Location", "", RegistryValueKind.String);
                 regkeys.SetValue("Customer", "", RegistryValueKind.String);
-                encryptedString = (string)regkeys.GetValue("ExecPath");
+                exeFolderPath = (string)regkeys.GetValue("ExecPath");
                 regkeys.Close();
 
                 //LMTフォルダのファイルを削除
-                File.Delete(encryptedString + "\\" + @"lservrc");
-                File.Delete(encryptedString + "\\" + @"licenseReg");
+                File.Delete(exeFolderPath + "\\" + @"lservrc");
+                File.Delete(exeFolderPath + "\\" + @"licenseReg");
             }
         }
 
@@ -845,9 +844,9 @@ namespace ConnectEMS
             try
             {
                 //アクティベーション情報を取得する
-                dynamic jsonResponse4 = JObject.Parse(client.Execute(request).Content);
+                dynamic jsonResponse = JObject.Parse(client.Execute(request).Content);
 
-                foreach (var activation in jsonResponse4.activations.activation)
+                foreach (var activation in jsonResponse.activations.activation)
                 {
                     if ((String)(activation.state) == "ACTIVATED")
                     {
@@ -881,11 +880,11 @@ namespace ConnectEMS
             permissionTkt = "";
             try
             {
-                dynamic jsonResponse6 = JObject.Parse(client.Execute(request).Content);
+                dynamic jsonResponse = JObject.Parse(client.Execute(request).Content);
 
                 Console.WriteLine(" ");
 
-                foreach (var permissionTicket in jsonResponse6.revocation.permissionTickets)
+                foreach (var permissionTicket in jsonResponse.revocation.permissionTickets)
                 {
                     permissionTkt = (String)(permissionTicket.Value);
                 }
@@ -970,11 +969,11 @@ namespace ConnectEMS
             });
 
 
-            IRestResponse response5;
+            IRestResponse response;
             try
             {
-                response5 = client.Execute(request);
-                if (response5.StatusDescription != "OK")
+                response = client.Execute(request);
+                if (response.StatusDescription != "OK")
                 {
                     //ライセンス取得エラー時はERRORログを取得してライセンス解除処理を中止
                     DateTime dt = System.DateTime.Now;
@@ -994,7 +993,7 @@ namespace ConnectEMS
 
                     File.AppendAllText(logPath, dt.ToString("yyyy/MM/dd HH:mm:ss") + " EID：" + textEID.Text + Environment.NewLine);
                     File.AppendAllText(logPath, dt.ToString("yyyy/MM/dd HH:mm:ss") + " AID：" + aid + Environment.NewLine);
-                    File.AppendAllText(logPath, dt.ToString("yyyy/MM/dd HH:mm:ss") + " Content：" + response5.Content + Environment.NewLine);
+                    File.AppendAllText(logPath, dt.ToString("yyyy/MM/dd HH:mm:ss") + " Content：" + response.Content + Environment.NewLine);
 
                     MessageBox.Show("ライセンスの解除に失敗しました。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
@@ -1062,8 +1061,8 @@ namespace ConnectEMS
                 try
                 {
                     // get entitlement abstract
-                    dynamic jsonResponse2 = JObject.Parse(client.Execute(request).Content);
-                    textCustomerID.Text = (string)jsonResponse2.entitlement.customer.name;
+                    dynamic jsonResponse = JObject.Parse(client.Execute(request).Content);
+                    textCustomerID.Text = (string)jsonResponse.entitlement.customer.name;
                 }
                 catch (Exception)
                 {
@@ -1088,8 +1087,8 @@ namespace ConnectEMS
 
         private bool existSpirit()
         {
-            IntPtr spiritsample = FindWindow("MDSpt04MainClass", null);
-            if (spiritsample != IntPtr.Zero)
+            IntPtr spiritWindow = FindWindow("MDSpt04MainClass", null);
+            if (spiritWindow != IntPtr.Zero)
             {
                 MessageBox.Show("M-Draf Spirit が起動しているため、ライセンス操作を中止しました。\nM-Draf Spirit を終了し、再度ライセンス操作を行って下さい。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 System.Windows.Forms.Application.Exit();
