@@ -103,15 +103,14 @@ namespace Gemalto.PscDemo.EntitlementCreation
         /// </summary>
         private bool getEIDfromlisenceReg(ref string eid,ref string aid, ref string location, RegistryKey regkey)
         {
-            string lservrcPath;
-            Encoding sjisEnc = Encoding.GetEncoding("Shift_JIS");
-            lservrcPath = (string)regkey.GetValue("ExecPath") + "\\licenseREG";
-            if (!File.Exists(lservrcPath))
+            string licenseRegPath;
+            licenseRegPath = (string)regkey.GetValue("ExecPath") + "\\licenseREG";
+            if (!File.Exists(licenseRegPath))
             {
                 return false;
             }
 
-            StreamReader ifs = new StreamReader(lservrcPath, Encoding.GetEncoding("Shift_JIS"));
+            StreamReader ifs = new StreamReader(licenseRegPath, Encoding.GetEncoding("Shift_JIS"));
             string tmpLineStr = string.Empty;
             //EID
             tmpLineStr = ifs.ReadLine();
@@ -403,8 +402,7 @@ namespace Gemalto.PscDemo.EntitlementCreation
         private bool CheckNetworkLicense(string eid)
         {
             if (IsDisposed) { return true; }
-            string CusId = textCustomerID.Text;
-            string getloc = "";
+            string entId = "";
 
             EMSConnectConfig emsConConf = new EMSConnectConfig();
             emsConConf.emsURL = textURL.Text;
@@ -427,8 +425,8 @@ namespace Gemalto.PscDemo.EntitlementCreation
                 return true;
             }
 
-            string str2 = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
-            updateTextMessage("Login", "Params: " + str2, connect);
+            string loginParamStr = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
+            updateTextMessage("Login", "Params: " + loginParamStr, connect);
 
             XmlDocument retDoc = new XmlDocument();
             retDoc.LoadXml(connect.emsResponse.serverMessage);
@@ -440,14 +438,14 @@ namespace Gemalto.PscDemo.EntitlementCreation
             sessionId = retDoc.SelectNodes("EMSResponse/sessionId")[0].InnerText;
             // The entId from the login reply names the entitlement resource used in the fetch
             // path.
-            getloc = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
+            entId = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
 
             // The session from the login must be attached before the Get, or the entitlement
             // request is not tied to this login.
             connect.EMSSessionId = this.sessionId;
             Dictionary<string, string> getParams = new Dictionary<string, string>();
-            connect.Get(emsConConf, "", "/ws/entitlement/" + getloc + ".ws", getParams);
-            updateTextMessage("Get Entitlement", "EntId: " + getloc, connect);
+            connect.Get(emsConConf, "", "/ws/entitlement/" + entId + ".ws", getParams);
+            updateTextMessage("Get Entitlement", "EntId: " + entId, connect);
             if (connect.emsResponse.serverCode != "OK")
             {
                 return false;
@@ -557,8 +555,7 @@ namespace Gemalto.PscDemo.EntitlementCreation
         private void btnRegist_Click(object sender, EventArgs e)
         {
             string eid = textEID.Text;
-            string CusId = textCustomerID.Text;
-            string getloc = "";
+            string entId = "";
 
 
 
@@ -583,8 +580,8 @@ namespace Gemalto.PscDemo.EntitlementCreation
                 return;
             }
 
-            string str2 = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
-            updateTextMessage("Login", "Params: " + str2, connect);
+            string loginParamStr = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
+            updateTextMessage("Login", "Params: " + loginParamStr, connect);
 
             XmlDocument retDoc = new XmlDocument();
             retDoc.LoadXml(connect.emsResponse.serverMessage);
@@ -595,12 +592,12 @@ namespace Gemalto.PscDemo.EntitlementCreation
             }
 
             sessionId = retDoc.SelectNodes("EMSResponse/sessionId")[0].InnerText;
-            getloc = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
+            entId = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
 
             connect.EMSSessionId = this.sessionId;
             Dictionary<string, string> getParams = new Dictionary<string, string>();
-            connect.Get(emsConConf, "", "/ws/entitlement/" + getloc + ".ws", getParams);
-            updateTextMessage("Get Entitlement", "EntId: " + getloc, connect);
+            connect.Get(emsConConf, "", "/ws/entitlement/" + entId + ".ws", getParams);
+            updateTextMessage("Get Entitlement", "EntId: " + entId, connect);
             if (connect.emsResponse.serverCode != "OK")
             {
                 MessageBox.Show("Entitlement IDの登録情報の取得に失敗しました。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -745,11 +742,11 @@ namespace Gemalto.PscDemo.EntitlementCreation
                 if (LicenseMode == "0") //Network License
                 {
                     // Network revocation names "localhost", while standalone names "NO-NET".
-                    rbpt.Server_Name = (new StringBuilder("localhost")).ToString();
+                    rbpt.Server_Name = "localhost";
                 }
                 else //Standalone License
                 {
-                    rbpt.Server_Name = (new StringBuilder("NO-NET")).ToString();
+                    rbpt.Server_Name = "NO-NET";
                 }
 
                 // The bytes from revoke are uploaded together with the rid returned by
@@ -1004,8 +1001,7 @@ namespace Gemalto.PscDemo.EntitlementCreation
             }
 
             string eid = textEID.Text;
-            string CusId = textCustomerID.Text;
-            string getloc = "";
+            string entId = "";
 
             EMSConnectConfig emsConConf = new EMSConnectConfig();
             emsConConf.emsURL = textURL.Text;
@@ -1028,8 +1024,8 @@ namespace Gemalto.PscDemo.EntitlementCreation
                 return;
             }
 
-            string str2 = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
-            updateTextMessage("Login", "Params: " + str2, connect);
+            string loginParamStr = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
+            updateTextMessage("Login", "Params: " + loginParamStr, connect);
 
             XmlDocument retDoc = new XmlDocument();
             retDoc.LoadXml(connect.emsResponse.serverMessage);
@@ -1040,12 +1036,12 @@ namespace Gemalto.PscDemo.EntitlementCreation
             }
 
             sessionId = retDoc.SelectNodes("EMSResponse/sessionId")[0].InnerText;
-            getloc = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
+            entId = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
 
             connect.EMSSessionId = this.sessionId;
             Dictionary<string, string> getParams = new Dictionary<string, string>();
-            connect.Get(emsConConf, "", "/ws/entitlement/" + getloc + ".ws", getParams);
-            updateTextMessage("Get Entitlement", "EntId: " + getloc, connect);
+            connect.Get(emsConConf, "", "/ws/entitlement/" + entId + ".ws", getParams);
+            updateTextMessage("Get Entitlement", "EntId: " + entId, connect);
             if (connect.emsResponse.serverCode != "OK")
             {
                 MessageBox.Show("EMSサーバからの登録情報の取得に失敗しました。", "ライセンスメンテナンスツール", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1105,11 +1101,11 @@ namespace Gemalto.PscDemo.EntitlementCreation
             RevokeByPermissionTicket rbpt = new RevokeByPermissionTicket();
             if (LicenseMode == "0") //Network License
             {
-                rbpt.Server_Name = (new StringBuilder("localhost")).ToString();
+                rbpt.Server_Name = "localhost";
             }
             else //Standalone License
             {
-                rbpt.Server_Name = (new StringBuilder("NO-NET")).ToString();
+                rbpt.Server_Name = "NO-NET";
             }
 
             byte[] revokeData = rbpt.revoke(tkt);
@@ -1250,7 +1246,7 @@ namespace Gemalto.PscDemo.EntitlementCreation
             if (textEID.Text.Length == 36)
             {
                 string eid = textEID.Text;
-                string getloc = "";
+                string entId = "";
 
 
 
@@ -1276,8 +1272,8 @@ namespace Gemalto.PscDemo.EntitlementCreation
                     return;
                 }
 
-                string str2 = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
-                updateTextMessage("Login", "Params: " + str2, connect);
+                string loginParamStr = string.Join(" & ", loginParams.Select(m => m.Key + " = " + m.Value));
+                updateTextMessage("Login", "Params: " + loginParamStr, connect);
 
                 XmlDocument retDoc = new XmlDocument();
                 retDoc.LoadXml(connect.emsResponse.serverMessage);
@@ -1287,12 +1283,12 @@ namespace Gemalto.PscDemo.EntitlementCreation
                 }
 
                 sessionId = retDoc.SelectNodes("EMSResponse/sessionId")[0].InnerText;
-                getloc = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
+                entId = retDoc.SelectNodes("EMSResponse/entId")[0].InnerText;
 
                 connect.EMSSessionId = this.sessionId;
                 Dictionary<string, string> getParams = new Dictionary<string, string>();
-                connect.Get(emsConConf, "", "/ws/entitlement/" + getloc + ".ws", getParams);
-                updateTextMessage("Get Entitlement", "EntId: " + getloc, connect);
+                connect.Get(emsConConf, "", "/ws/entitlement/" + entId + ".ws", getParams);
+                updateTextMessage("Get Entitlement", "EntId: " + entId, connect);
                 if (connect.emsResponse.serverCode != "OK")
                 {
                     return;
