@@ -39,14 +39,13 @@ public partial class MachineLockCode
     /// </summary>
     public string getLockCode(string lock_selector)
     {
-            string selector = lock_selector;
-            if (selector.Length == 0) {
+            if (lock_selector.Length == 0) {
                 return "";
             } else
             {
                 // The value goes through int and string before uint.Parse, so a negative hex value
                 // parses as an int but then throws in uint.Parse.
-                return getLockCode(uint.Parse(Convert.ToString(Convert.ToInt32(selector, 16))));
+                return getLockCode(uint.Parse(Convert.ToString(Convert.ToInt32(lock_selector, 16))));
             }
     }
 }

@@ -19,7 +19,7 @@ internal static class SMUtils
 
     public static string ByteToIntStr(byte data)
     {
-        int intData = (int)data;
+        int intData = data;
         // Example: byte 200 becomes -56.
         if (intData > 127)
         {
