@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
-/// <summary>ConnectEMS's jobs, through its Form1 as its Program creates it, then the code behind EMS's refusal.</summary>
+/// <summary>ConnectEMS's start, load, registration and revocation, through its Form1 as its Program creates it, then the code behind EMS's refusal.</summary>
 public class ConnectEMSTests
 {
     const string EID = "0123456789abcdef0123456789abcdef0123";

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
-/// <summary>EntitlementCreation's jobs, through its Form1 as its Program creates it, then the code behind EMS's refusal.</summary>
+/// <summary>EntitlementCreation's load, registration and revocation, through its Form1 as its Program creates it, then the code behind EMS's refusal.</summary>
 public class EntitlementCreationTests
 {
     const string EID = "0123456789abcdef0123456789abcdef0123";
